@@ -197,7 +197,7 @@ namespace ValraVik.Controllers
                 ServicePointManager.Expect100Continue = true;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-                string WsUrl = @"https://ifsc.razorpay.com/" + IfscCode;
+                string WsUrl = System.Configuration.ConfigurationManager.AppSettings["IfscUrl"] + IfscCode;
                 string Result = new WebClient().DownloadString(WsUrl);
                 return Json(Result, JsonRequestBehavior.AllowGet);
             }
@@ -213,7 +213,7 @@ namespace ValraVik.Controllers
                 ServicePointManager.Expect100Continue = true;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-                string WsUrl = @"https://api.postalpincode.in/pincode/" + PinCode;
+                string WsUrl = System.Configuration.ConfigurationManager.AppSettings["PinCodeUrl"] + PinCode;
                 string Result = new WebClient().DownloadString(WsUrl);
                 return Json(Result, JsonRequestBehavior.AllowGet);
             }

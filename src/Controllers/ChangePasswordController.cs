@@ -84,7 +84,7 @@ namespace ValraVik.Controllers
         public void sendSMSToMember(string mobile, string message,string templateId)
         {
             HttpWebRequest req =
-                                 (HttpWebRequest)WebRequest.Create("http://smsone.karodial.com/pushsms.php?username=YOUR_SMS_USERNAME&api_password=YOUR_SMS_API_PASSWORD&sender=eALVEVIO&to=" + HttpUtility.UrlEncode(mobile) + "&message=" + HttpUtility.UrlEncode(message) + "&priority=11&e_id=YOUR_ENTITY_ID&t_id=" + HttpUtility.UrlEncode(templateId) + "");
+                                 (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["PushSmsUrl"] + "pushsms.php?username=YOUR_SMS_USERNAME&api_password=YOUR_SMS_API_PASSWORD&sender=eALVEVIO&to=" + HttpUtility.UrlEncode(mobile) + "&message=" + HttpUtility.UrlEncode(message) + "&priority=11&e_id=YOUR_ENTITY_ID&t_id=" + HttpUtility.UrlEncode(templateId) + "");
 
                         using (var response = (HttpWebResponse)req.GetResponse())
                         {

@@ -127,7 +127,7 @@ namespace ValraVik.Controllers
                     Session["Floor"] = objclsApplicantMaster.Floor;
                     FillDropDown(objclsApplicantMaster);
                     ViewBag.Msg = "Token Amount Not available";
-                    return View();
+                    return View(objclsApplicantMaster);
                 }                
             }
             catch (Exception e)

@@ -66,7 +66,7 @@ namespace ValraVik.Controllers
         // SMS code with message
         public void sendSMSToMember(string mobile, string message, string templateId)
         {
-            string url = "http://203.0.113.10/send.aspx?username=SMS_USERNAME&pass=SMS_PASSWORD&route=trans1&senderid=eALVEVIO&numbers=" + mobile + "&message=" + message + "&priority=11&e_id=SMS_ENTITY_ID&t_id=" + templateId;
+            string url = System.Configuration.ConfigurationManager.AppSettings["SmsUrl"] + "send.aspx?username=SMS_USERNAME&pass=SMS_PASSWORD&route=trans1&senderid=eALVEVIO&numbers=" + mobile + "&message=" + message + "&priority=11&e_id=SMS_ENTITY_ID&t_id=" + templateId;
 
             HttpWebRequest myRequest = (HttpWebRequest)WebRequest.Create(url);
             var response = (HttpWebResponse)myRequest.GetResponse();
@@ -101,6 +101,7 @@ namespace ValraVik.Controllers
 
                 if (objclsLogin.UserName == "Admin" && objclsLogin.Password == "ADMIN_PASSWORD")
                 {
+                    Session["SchemeId"] = 0;
                     return RedirectToAction("BookingReport", "BookingReport");
                 }
 

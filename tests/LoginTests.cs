@@ -1,0 +1,112 @@
+using Xunit;
+
+namespace ValraVik.Tests;
+
+public class LoginTests
+{
+    [Fact]
+    public async Task SignUpSendsOtpThenCredentials()
+    {
+        var site = new Site();
+        var mobile = Site.NewMobile();
+        await site.Get("Login/Login");
+        await site.Submit("UserName", "Asha Verma", "MobileNo", mobile);
+        Assert.Equal("/Login/VerifyOTP", site.Location);
+        await site.Submit("OTPNo", Site.Otp(mobile));
+        Assert.Equal("/", site.Location);
+        Assert.Contains("User Name: " + mobile + " Password:", Site.LastSms(mobile));
+    }
+
+    [Fact]
+    public async Task SignUpRefusesRegisteredNumberEmptyNumberAndWrongOtp()
+    {
+        var site = new Site();
+        var (mobile, _) = await site.SignUp();
+        await site.Get("Login/Login");
+        await site.Submit("UserName", "Asha Verma", "MobileNo", mobile);
+        Assert.Contains("Mobile number is already registerd.", site.Body);
+
+        await site.Submit("UserName", "Asha Verma", "MobileNo", "");
+        Assert.Equal("/Login/Login", site.Location);
+        Assert.Contains("The MobileNo field is required.", site.Body);
+
+        var other = Site.NewMobile();
+        await site.Submit("UserName", "Asha Verma", "MobileNo", other);
+        await site.Submit("OTPNo", Site.Otp(other) == "000000" ? "000001" : "000000");
+        Assert.Contains("OTP is not correct.", site.Body);
+    }
+
+    [Fact]
+    public async Task SignInGoesToTermsWithTheApplicantInSession()
+    {
+        var site = new Site();
+        var (mobile, password) = await site.SignUp();
+        await site.SignIn(mobile, password);
+        Assert.Equal("/Home/TermsCondition", site.Location);
+        await site.Get("Home/Home");
+        Assert.Equal("/Home/Home", site.Location);
+
+        await site.SignIn(mobile, password + "x");
+        Assert.Contains("Please fill correct User id and Password !!!'", site.Body);
+    }
+
+    [Fact]
+    public async Task ForgotPasswordSendsThePasswordBySms()
+    {
+        var site = new Site();
+        var (mobile, password) = await site.SignUp();
+        await site.Get("Login/ForgetPassword");
+        await site.Submit("MobileNo", mobile);
+        Assert.Equal("/Login/VerifyOTPForgatePass", site.Location);
+        await site.Submit("OTPNo", Site.Otp(mobile));
+        Assert.Equal("/", site.Location);
+        Assert.Equal(password, Site.SentPassword(mobile));
+    }
+
+    [Fact]
+    public async Task ForgotPasswordRefusesUnregisteredNumberAndWrongOtp()
+    {
+        var site = new Site();
+        await site.Get("Login/ForgetPassword");
+        await site.Submit("MobileNo", Site.NewMobile());
+        Assert.Contains("<script>swal('Mobile number Not registerd !!!');</script>", site.Body);
+
+        var (mobile, _) = await site.SignUp();
+        await site.Get("Login/ForgetPassword");
+        await site.Submit("MobileNo", mobile);
+        await site.Submit("OTPNo", Site.Otp(mobile) == "000000" ? "000001" : "000000");
+        Assert.Contains("OTP is not correct.", site.Body);
+    }
+
+    [Fact]
+    public async Task ChangePasswordReplacesThePassword()
+    {
+        var site = new Site();
+        var (mobile, password) = await site.SignUp();
+        await site.Get("ChangePassword/ChangePassword");
+        await site.Submit("UserName", mobile, "Password", password, "NewPassword", "New" + password, "RepeatPassword", "New" + password, "MobileNo", mobile);
+        Assert.Equal("/ChangePassword/VerifyOTPChangePass", site.Location);
+        await site.Submit("OTPNo", Site.Otp(mobile));
+        Assert.Equal("/", site.Location);
+
+        await site.SignIn(mobile, password);
+        Assert.Contains("Please fill correct User id and Password", site.Body);
+        await site.SignIn(mobile, "New" + password);
+        Assert.Equal("/Home/TermsCondition", site.Location);
+    }
+
+    [Fact]
+    public async Task ChangePasswordRefusesWrongOldPasswordDifferingRepeatAndWrongOtp()
+    {
+        var site = new Site();
+        var (mobile, password) = await site.SignUp();
+        await site.Get("ChangePassword/ChangePassword");
+        await site.Submit("UserName", mobile, "Password", "x" + password, "NewPassword", "a1", "RepeatPassword", "a1", "MobileNo", mobile);
+        Assert.Contains("Old Password not Correct.", site.Body);
+        await site.Submit("UserName", mobile, "Password", password, "NewPassword", "a1", "RepeatPassword", "a2", "MobileNo", mobile);
+        Assert.Contains("New Password and Confirm Password are not Same", site.Body);
+        await site.Submit("UserName", mobile, "Password", password, "NewPassword", "a1", "RepeatPassword", "a1", "MobileNo", mobile);
+        await site.Submit("OTPNo", Site.Otp(mobile) == "000000" ? "000001" : "000000");
+        Assert.Contains("OTP is not correct.", site.Body);
+    }
+}
