@@ -18,10 +18,12 @@ public class LoginTests
     }
 
     [Fact]
-    public async Task SignUpRefusesRegisteredNumberEmptyNumberAndWrongOtp()
+    public async Task SignUpAndSignInRefuseRegisteredNumberEmptyNumberWrongOtpAndWrongPassword()
     {
         var site = new Site();
-        var (mobile, _) = await site.SignUp();
+        var (mobile, password) = await site.SignUp();
+        await site.SignIn(mobile, password + "x");
+        Assert.Contains("Please fill correct User id and Password !!!'", site.Body);
         await site.Get("Login/Login");
         await site.Submit("UserName", "Asha Verma", "MobileNo", mobile);
         Assert.Contains("Mobile number is already registerd.", site.Body);
@@ -32,7 +34,7 @@ public class LoginTests
 
         var other = Site.NewMobile();
         await site.Submit("UserName", "Asha Verma", "MobileNo", other);
-        await site.Submit("OTPNo", Site.Otp(other) == "000000" ? "000001" : "000000");
+        await site.Submit("OTPNo", "000000");
         Assert.Contains("OTP is not correct.", site.Body);
     }
 
@@ -45,9 +47,6 @@ public class LoginTests
         Assert.Equal("/Home/TermsCondition", site.Location);
         await site.Get("Home/Home");
         Assert.Equal("/Home/Home", site.Location);
-
-        await site.SignIn(mobile, password + "x");
-        Assert.Contains("Please fill correct User id and Password !!!'", site.Body);
     }
 
     [Fact]
@@ -74,7 +73,7 @@ public class LoginTests
         var (mobile, _) = await site.SignUp();
         await site.Get("Login/ForgetPassword");
         await site.Submit("MobileNo", mobile);
-        await site.Submit("OTPNo", Site.Otp(mobile) == "000000" ? "000001" : "000000");
+        await site.Submit("OTPNo", "000000");
         Assert.Contains("OTP is not correct.", site.Body);
     }
 
@@ -106,7 +105,7 @@ public class LoginTests
         await site.Submit("UserName", mobile, "Password", password, "NewPassword", "a1", "RepeatPassword", "a2", "MobileNo", mobile);
         Assert.Contains("New Password and Confirm Password are not Same", site.Body);
         await site.Submit("UserName", mobile, "Password", password, "NewPassword", "a1", "RepeatPassword", "a1", "MobileNo", mobile);
-        await site.Submit("OTPNo", Site.Otp(mobile) == "000000" ? "000001" : "000000");
+        await site.Submit("OTPNo", "000000");
         Assert.Contains("OTP is not correct.", site.Body);
     }
 }
