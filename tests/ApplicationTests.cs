@@ -32,7 +32,7 @@ public class ApplicationTests
     }
 
     [Fact]
-    public async Task LookupsAnswerNotFoundOtherTypeAndNone()
+    public async Task LookupsAnswerNotFoundOtherTypeAndNoneAndNonPdfSignedFormIsNotStored()
     {
         var site = new Site();
         await site.Post("ApplicantRegister/SearchIfsc?IfscCode=XXXX0000000");
@@ -40,8 +40,12 @@ public class ApplicationTests
         Assert.Contains("No records found", await site.Post("ApplicantRegister/SearchPinCode?PinCode=999999"));
 
         var applicant = new Site();
-        await applicant.Apply();
+        var id = await applicant.Apply();
         var mobile = applicant.Body.Split("Mobile number</th><td>")[1][..10];
+        await applicant.Submit("RegistrationDoc", "@signed.jpg");
+        Assert.Equal("/PaymentPage/Payment", applicant.Location);
+        await applicant.Get("RegFileSign/" + id + "_Resigned.jpg");
+        Assert.Equal(HttpStatusCode.NotFound, applicant.Status);
         Assert.Contains("Civil Lines", await applicant.Post("ApplicantRegister/GetAlloteeDetail?MobileNo=" + mobile));
         await site.ChooseScheme(applicantType: "Joint");
         Assert.Equal("\"2\"", await site.Post("ApplicantRegister/GetAlloteeDetail?MobileNo=" + mobile));
@@ -60,17 +64,6 @@ public class ApplicationTests
         Assert.Equal("/PaymentPage/Payment", site.Location);
         await site.Get("RegFileSign/" + id + "_Resigned.pdf");
         Assert.Equal(HttpStatusCode.OK, site.Status);
-    }
-
-    [Fact]
-    public async Task PreviewDoesNotStoreASignedFormThatIsNotPdf()
-    {
-        var site = new Site();
-        var id = await site.Apply();
-        await site.Submit("RegistrationDoc", "@signed.jpg");
-        Assert.Equal("/PaymentPage/Payment", site.Location);
-        await site.Get("RegFileSign/" + id + "_Resigned.jpg");
-        Assert.Equal(HttpStatusCode.NotFound, site.Status);
     }
 
     [Fact]
