@@ -32,7 +32,7 @@ public class ApplicationTests
     }
 
     [Fact]
-    public async Task LookupsAnswerNotFoundOtherTypeAndNoneAndNonPdfSignedFormIsNotStored()
+    public async Task LookupsAnswerNotFoundOtherTypeAndNoneAndNonPdfSignedFormIsTurnedBack()
     {
         var site = new Site();
         await site.Post("ApplicantRegister/SearchIfsc?IfscCode=XXXX0000000");
@@ -43,13 +43,28 @@ public class ApplicationTests
         var id = await applicant.Apply();
         var mobile = applicant.Body.Split("Mobile number</th><td>")[1][..10];
         await applicant.Submit("RegistrationDoc", "@signed.jpg");
-        Assert.Equal("/PaymentPage/Payment", applicant.Location);
+        Assert.Equal("/PriviewDetail/PriviewDetail", applicant.Location);
+        Assert.Contains("Please upload the signed form as a PDF file", applicant.Body);
         await applicant.Get("RegFileSign/" + id + "_Resigned.jpg");
         Assert.Equal(HttpStatusCode.NotFound, applicant.Status);
         Assert.Contains("Civil Lines", await applicant.Post("ApplicantRegister/GetAlloteeDetail?MobileNo=" + mobile));
         await site.ChooseScheme(applicantType: "Joint");
-        Assert.Equal("\"2\"", await site.Post("ApplicantRegister/GetAlloteeDetail?MobileNo=" + mobile));
+        Assert.Equal("\"3\"", await site.Post("ApplicantRegister/GetAlloteeDetail?MobileNo=" + mobile));
         Assert.Equal("\"3\"", await site.Post("ApplicantRegister/GetAlloteeDetail?MobileNo=" + Site.NewMobile()));
+        await applicant.SignIn(mobile, Site.SentPassword(mobile), "Joint");
+        Assert.Equal("\"2\"", await applicant.Post("ApplicantRegister/GetAlloteeDetail?MobileNo=" + mobile));
+    }
+
+    [Fact]
+    public async Task ApplicationFormTurnsBackMissingPhotoAndOtherFileTypes()
+    {
+        var site = new Site();
+        var mobile = await site.ChooseScheme();
+        await site.Submit("ApplicantName", "Asha Verma", "MobileNo", mobile, "PanCardPath", "@pan.png");
+        Assert.Contains("Please upload the photo (JPG or PNG)", site.Body);
+        await site.Submit("ApplicantName", "Asha Verma", "MobileNo", mobile, "PhotoPath", "@photo.png", "PanCardPath", "@pan.docx");
+        Assert.Contains("Please upload the photo (JPG or PNG)", site.Body);
+        Assert.Equal("\"3\"", await site.Post("ApplicantRegister/GetAlloteeDetail?MobileNo=" + mobile));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Net;
 using Xunit;
 
 namespace ValraVik.Tests;
@@ -8,7 +9,7 @@ public class LoginTests
     public async Task SignUpSendsOtpThenCredentials()
     {
         var site = new Site();
-        var mobile = Site.NewMobile();
+        var mobile = "+91" + Site.NewMobile();
         await site.Get("Login/Login");
         await site.Submit("UserName", "Asha Verma", "MobileNo", mobile);
         Assert.Equal("/Login/VerifyOTP", site.Location);
@@ -18,7 +19,7 @@ public class LoginTests
     }
 
     [Fact]
-    public async Task SignUpAndSignInRefuseRegisteredNumberEmptyNumberWrongOtpAndWrongPassword()
+    public async Task SignUpAndSignInRefuseRegisteredNumberEmptyNumberWrongOtpAnotherNumbersOtpAndWrongPassword()
     {
         var site = new Site();
         var (mobile, password) = await site.SignUp();
@@ -36,6 +37,12 @@ public class LoginTests
         await site.Submit("UserName", "Asha Verma", "MobileNo", other);
         await site.Submit("OTPNo", "000000");
         Assert.Contains("OTP is not correct.", site.Body);
+        var elsewhere = new Site();
+        var third = Site.NewMobile();
+        await elsewhere.Get("Login/Login");
+        await elsewhere.Submit("UserName", "Ravi Verma", "MobileNo", third);
+        await site.Submit("OTPNo", Site.Otp(third));
+        Assert.Contains("Otp does not match.", site.Body);
     }
 
     [Fact]
@@ -50,7 +57,7 @@ public class LoginTests
     }
 
     [Fact]
-    public async Task ForgotPasswordSendsThePasswordBySms()
+    public async Task ForgotPasswordSendsANewPasswordBySms()
     {
         var site = new Site();
         var (mobile, password) = await site.SignUp();
@@ -59,7 +66,9 @@ public class LoginTests
         Assert.Equal("/Login/VerifyOTPForgatePass", site.Location);
         await site.Submit("OTPNo", Site.Otp(mobile));
         Assert.Equal("/", site.Location);
-        Assert.Equal(password, Site.SentPassword(mobile));
+        Assert.NotEqual(password, Site.SentPassword(mobile));
+        await site.SignIn(mobile, Site.SentPassword(mobile));
+        Assert.Equal("/Home/TermsCondition", site.Location);
     }
 
     [Fact]
@@ -83,7 +92,7 @@ public class LoginTests
         var site = new Site();
         var (mobile, password) = await site.SignUp();
         await site.Get("ChangePassword/ChangePassword");
-        await site.Submit("UserName", mobile, "Password", password, "NewPassword", "New" + password, "RepeatPassword", "New" + password, "MobileNo", mobile);
+        await site.Submit("UserName", mobile, "Password", password, "NewPassword", "New" + password, "RepeatPassword", "New" + password);
         Assert.Equal("/ChangePassword/VerifyOTPChangePass", site.Location);
         await site.Submit("OTPNo", Site.Otp(mobile));
         Assert.Equal("/", site.Location);
@@ -95,16 +104,22 @@ public class LoginTests
     }
 
     [Fact]
-    public async Task ChangePasswordRefusesWrongOldPasswordDifferingRepeatAndWrongOtp()
+    public async Task ChangePasswordRefusesWrongOldPasswordDifferingRepeatAndWrongOtpAndNoSmsGoesOutByUrl()
     {
         var site = new Site();
         var (mobile, password) = await site.SignUp();
+        foreach (var controller in new[] { "ChangePassword", "Login" })
+        {
+            await site.Get(controller + "/sendSMSToMember?mobile=" + mobile + "&message=Hello&templateId=1");
+            Assert.Equal(HttpStatusCode.NotFound, site.Status);
+        }
+        Assert.DoesNotContain("Hello", Site.LastSms(mobile));
         await site.Get("ChangePassword/ChangePassword");
-        await site.Submit("UserName", mobile, "Password", "x" + password, "NewPassword", "a1", "RepeatPassword", "a1", "MobileNo", mobile);
+        await site.Submit("UserName", mobile, "Password", "x" + password, "NewPassword", "a1", "RepeatPassword", "a1");
         Assert.Contains("Old Password not Correct.", site.Body);
-        await site.Submit("UserName", mobile, "Password", password, "NewPassword", "a1", "RepeatPassword", "a2", "MobileNo", mobile);
+        await site.Submit("UserName", mobile, "Password", password, "NewPassword", "a1", "RepeatPassword", "a2");
         Assert.Contains("New Password and Confirm Password are not Same", site.Body);
-        await site.Submit("UserName", mobile, "Password", password, "NewPassword", "a1", "RepeatPassword", "a1", "MobileNo", mobile);
+        await site.Submit("UserName", mobile, "Password", password, "NewPassword", "a1", "RepeatPassword", "a1");
         await site.Submit("OTPNo", "000000");
         Assert.Contains("OTP is not correct.", site.Body);
     }

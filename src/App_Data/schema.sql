@@ -1,7 +1,7 @@
 -- Tables of the site and the master rows its screens need (MariaDB).
 CREATE TABLE OTPMaster (OTPId INT AUTO_INCREMENT PRIMARY KEY, MobileNo VARCHAR(15), OTPNo VARCHAR(10), UserIp VARCHAR(50),
   CreatedDate DATETIME DEFAULT CURRENT_TIMESTAMP);
-CREATE TABLE LoginMaster (UserName VARCHAR(15) PRIMARY KEY, Password VARCHAR(50) COLLATE utf8mb4_bin, ApplicantName VARCHAR(100),
+CREATE TABLE LoginMaster (UserName VARCHAR(15) PRIMARY KEY, Password VARCHAR(100) COLLATE utf8mb4_bin, ApplicantName VARCHAR(100),
   RoleId INT, UserIp VARCHAR(50), CreatedBy VARCHAR(15), CreatedDate DATETIME DEFAULT CURRENT_TIMESTAMP);
 CREATE TABLE StateMaster (StateId INT PRIMARY KEY, StateName VARCHAR(50));
 CREATE TABLE DistrictMaster (DistrictId INT PRIMARY KEY, StateId INT, DistrictName VARCHAR(50));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Web.Mvc;
 using MySqlConnector;
 
@@ -37,6 +38,33 @@ namespace BusinessLayer
             return Run(sql, values, cmd => cmd.ExecuteNonQuery());
         }
 
+        // Passwords are stored as "salt:hash": a random salt and the PBKDF2 hash of the password with that salt, both Base64.
+        internal static string HashPassword(string Password, string Salt = null)
+        {
+            byte[] salt = Salt == null ? new byte[16] : Convert.FromBase64String(Salt);
+            if (Salt == null)
+            {
+                using (var random = RandomNumberGenerator.Create()) random.GetBytes(salt);
+            }
+            using (var pbkdf2 = new Rfc2898DeriveBytes(Password ?? "", salt, 10000, HashAlgorithmName.SHA256))
+            {
+                return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(pbkdf2.GetBytes(32));
+            }
+        }
+
+        // The login row of UserName (columns, Password) when Password is its password, else no row.
+        static DataSet FillLogin(string columns, string UserName, string Password)
+        {
+            DataSet ds = Fill("SELECT " + columns + ", Password FROM LoginMaster WHERE UserName = @p0", UserName);
+            foreach (DataRow row in ds.Tables[0].Select())
+            {
+                string stored = row["Password"].ToString();
+                if (HashPassword(Password, stored.Split(':')[0]) != stored) row.Delete();
+            }
+            ds.AcceptChanges();
+            return ds;
+        }
+
         public IEnumerable<SelectListItem> GetListFromDataTable(DataTable table, string textField, string valueField)
         {
             var list = new List<SelectListItem> { new SelectListItem { Value = "0", Text = "---Select---" } };
@@ -46,12 +74,12 @@ namespace BusinessLayer
 
         public DataSet GetUIDPWD(string UserName, string Password)
         {
-            return Fill("SELECT ApplicantName FROM LoginMaster WHERE UserName = @p0 AND Password = @p1", UserName, Password);
+            return FillLogin("ApplicantName", UserName, Password);
         }
 
         public DataSet GetUserDetail(string UserName, string Password)
         {
-            return Fill("SELECT UserName, Password FROM LoginMaster WHERE UserName = @p0 AND Password = @p1", UserName, Password);
+            return FillLogin("UserName", UserName, Password);
         }
 
         public DataSet GetPassword(string MobileNo)

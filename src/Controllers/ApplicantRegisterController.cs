@@ -121,6 +121,15 @@ namespace ValraVik.Controllers
                     objclsApplicantMaster.Horizontalcertificate = System.IO.Path.GetFileName(Horizontalcertificate.FileName);
                 }
 
+                // The photo and PAN card are required images (the PAN card may be a PDF); a certificate, when given, is a PDF.
+                string[] images = { ".JPG", ".JPEG", ".PNG" };
+                if (Array.IndexOf(images, fileext) < 0 || (Array.IndexOf(images, fileextPan) < 0 && fileextPan != ".PDF")
+                    || (fileextRes != "" && fileextRes != ".PDF") || (fileextFree != "" && fileextFree != ".PDF") || (fileextHorizontal != "" && fileextHorizontal != ".PDF"))
+                {
+                    ViewBag.Msg = "Please upload the photo (JPG or PNG), the PAN card (JPG, PNG or PDF) and each certificate as a PDF.";
+                    return ApplicantRegister();
+                }
+
                 objclsApplicantMaster.UserIp = objclsApplicantMaster.GetIp();
                 objclsApplicantMaster.CreatedBy = Session["UserName"].ToString();
                 objclsApplicantMaster.SchemeId = Convert.ToInt32(Session["SchemeId"].ToString());
@@ -234,7 +243,7 @@ namespace ValraVik.Controllers
                 DataSet Retvalue = objBll.GetAlloteeData(MobileNo);
                 string RetJsonValue = JsonConvert.SerializeObject(Retvalue.Tables[0]);
 
-                if (Retvalue != null && Retvalue.Tables.Count > 0 && Retvalue.Tables[0].Rows.Count > 0)
+                if (Retvalue != null && Retvalue.Tables.Count > 0 && Retvalue.Tables[0].Rows.Count > 0 && Retvalue.Tables[0].Rows[0]["CreatedBy"].ToString() == Convert.ToString(Session["UserName"]))
                 {
                     if (Session["ApplicantType"].ToString() != Retvalue.Tables[0].Rows[0]["ApplicantType"].ToString())
                     {
@@ -252,7 +261,7 @@ namespace ValraVik.Controllers
             }
             catch (Exception ex)
             {
-                return Json(ex.Message, JsonRequestBehavior.AllowGet);
+                throw ex;
             }
         }
         [HttpPost]
@@ -269,7 +278,7 @@ namespace ValraVik.Controllers
             }
             catch (Exception ex)
             {
-                return Json(ex.Message, JsonRequestBehavior.AllowGet);
+                throw ex;
             }
         }
 

@@ -49,10 +49,10 @@ namespace ValraVik.Controllers
                         {
                             string OTPNo = dsMassege.Tables[0].Rows[0]["OTPNo"].ToString();
                             Session["OTPNo"] = OTPNo;
-                            Session["MobileNo"] = objclsLogin.MobileNo;
+                            Session["MobileNo"] = objclsLogin.UserName;
 
 
-                            sendSMSToMember(objclsLogin.MobileNo, "Dear Applicant,  " + OTPNo + "  is the One Time Password (OTP) for your application request with ALVEVIO." +
+                            sendSMSToMember(objclsLogin.UserName, "Dear Applicant,  " + OTPNo + "  is the One Time Password (OTP) for your application request with ALVEVIO." +
                             "\nPlease note that this OTP is valid for the next 15 minutes, only." +
                             "\nOTPs are SECRET.DO NOT disclose it to anyone.", "YOUR_TEMPLATE_ID");
                             ViewBag.Msg = "OTP send successfully.";
@@ -81,7 +81,7 @@ namespace ValraVik.Controllers
             return View();
         }
         //sendSMSToMember
-        public void sendSMSToMember(string mobile, string message,string templateId)
+        private void sendSMSToMember(string mobile, string message,string templateId)
         {
             HttpWebRequest req =
                                  (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["PushSmsUrl"] + "pushsms.php?username=YOUR_SMS_USERNAME&api_password=YOUR_SMS_API_PASSWORD&sender=eALVEVIO&to=" + HttpUtility.UrlEncode(mobile) + "&message=" + HttpUtility.UrlEncode(message) + "&priority=11&e_id=YOUR_ENTITY_ID&t_id=" + HttpUtility.UrlEncode(templateId) + "");

@@ -154,7 +154,7 @@ namespace ValraVik.Controllers
             }
             catch (Exception e)
             {
-                return Json(e.Message, JsonRequestBehavior.AllowGet);
+                throw e;
             }
         }
         //GetSchemeCategoryPath
@@ -176,7 +176,7 @@ namespace ValraVik.Controllers
             }
             catch (Exception e)
             {
-                return Json(e.Message, JsonRequestBehavior.AllowGet);
+                throw e;
             }
         }
 

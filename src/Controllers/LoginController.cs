@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Net;
+using System.Web;
 using System.Web.Mvc;
 using EntityLayer;
 
@@ -64,9 +65,9 @@ namespace ValraVik.Controllers
         }
 
         // SMS code with message
-        public void sendSMSToMember(string mobile, string message, string templateId)
+        private void sendSMSToMember(string mobile, string message, string templateId)
         {
-            string url = System.Configuration.ConfigurationManager.AppSettings["SmsUrl"] + "send.aspx?username=SMS_USERNAME&pass=SMS_PASSWORD&route=trans1&senderid=eALVEVIO&numbers=" + mobile + "&message=" + message + "&priority=11&e_id=SMS_ENTITY_ID&t_id=" + templateId;
+            string url = System.Configuration.ConfigurationManager.AppSettings["SmsUrl"] + "send.aspx?username=SMS_USERNAME&pass=SMS_PASSWORD&route=trans1&senderid=eALVEVIO&numbers=" + HttpUtility.UrlEncode(mobile) + "&message=" + HttpUtility.UrlEncode(message) + "&priority=11&e_id=SMS_ENTITY_ID&t_id=" + HttpUtility.UrlEncode(templateId);
 
             HttpWebRequest myRequest = (HttpWebRequest)WebRequest.Create(url);
             var response = (HttpWebResponse)myRequest.GetResponse();
@@ -191,10 +192,10 @@ namespace ValraVik.Controllers
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
                 objclsLogin.UserIp = objclsLogin.GetIp();
-                objclsLogin.OTPNo = Session["OTPNo"].ToString();
-                objclsLogin.CreatedBy = Session["CreatedBy"].ToString();
-                objclsLogin.UserName = Session["UserName"].ToString();
-                objclsLogin.MobileNo = Session["MobileNo"].ToString();
+                objclsLogin.OTPNo = objclsSign.OTPNo;
+                objclsLogin.CreatedBy = Convert.ToString(Session["CreatedBy"]);
+                objclsLogin.UserName = Convert.ToString(Session["UserName"]);
+                objclsLogin.MobileNo = Convert.ToString(Session["MobileNo"]);
                 objclsLogin.RoleId = "1";
 
                 DataSet dss = objclsLogin.SaveData1(1);
@@ -295,7 +296,10 @@ namespace ValraVik.Controllers
                 DataSet dsPass = objbllc.GetPassword(MobileNo);
                 if (dsPass != null && dsPass.Tables.Count > 0 && dsPass.Tables[0].Rows.Count > 0)
                 {
-                    sendSMSToMember(Session["MobileNo"].ToString(), "Dear Applicant, You have successfully been registered on ALVEVIO.Kindly Note your user id and password User Name: " + Session["MobileNo"].ToString() + " Password:  " + dsPass.Tables[0].Rows[0]["Password"] + " Do not disclose your login credentials to anyone.", "CREDENTIALS_TEMPLATE_ID");
+                    objclsLogin.UserName = MobileNo;
+                    objclsLogin.NewPassword = clsLogin.NewPasswordText();
+                    objclsLogin.SaveData(2);
+                    sendSMSToMember(Session["MobileNo"].ToString(), "Dear Applicant, You have successfully been registered on ALVEVIO.Kindly Note your user id and password User Name: " + Session["MobileNo"].ToString() + " Password:  " + objclsLogin.NewPassword + " Do not disclose your login credentials to anyone.", "CREDENTIALS_TEMPLATE_ID");
                     ViewBag.Msg = "Password has been send successfully";
                     ModelState.Clear();
                     return RedirectToAction("LoginDetail", "Login");

@@ -69,6 +69,11 @@ namespace ValraVik.Controllers
                     objclsApplicantMaster.RegistrationDoc = RegistrationDoc.FileName;
                 }
                 }
+                if (extn != ".PDF")
+                {
+                    TempData["msg"] = "<script>swal('Please upload the signed form as a PDF file !!!');</script>";
+                    return RedirectToAction("PriviewDetail", "PriviewDetail");
+                }
                  
                 // Reads the id stored by the GET action under the key "ApplicnatId", so the
                 // preview must be shown first in this session or this line throws.
@@ -77,9 +82,8 @@ namespace ValraVik.Controllers
                 if (result.ToString() != "")
                 {
                      
-                    // The signed form is kept only when its extension is PDF in any letter case.
-                    // Other uploads are neither written to disk nor rejected, while their name is
-                    // still passed to SaveregData.
+                    // The signed form is kept only when its extension is PDF in any letter case;
+                    // other uploads were turned back above, before SaveregData.
                     if (extn == ".PDF")
                     {
                         // The file name is built only after SaveregData succeeds, so the name
@@ -98,7 +102,7 @@ namespace ValraVik.Controllers
                         RegistrationDoc.SaveAs(filepath);
                     }
 
-                    // Goes on to payment whether or not a file was stored.
+                    // Goes on to payment once the signed form is stored.
                     return RedirectToAction("PaymentPage","PaymentPage");
                 }
                 else

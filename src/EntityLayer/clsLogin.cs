@@ -58,13 +58,20 @@ namespace EntityLayer
             {
                 return clsGeneral.Fill("SELECT 'Otp does not match' AS msg");
             }
-            return clsGeneral.Fill("INSERT INTO LoginMaster (UserName, Password, ApplicantName, RoleId, UserIp, CreatedBy) VALUES (@p0, @p1, @p2, @p3, @p4, @p5); SELECT UserName, Password FROM LoginMaster WHERE UserName = @p0",
-                MobileNo, Guid.NewGuid().ToString("N").Substring(0, 8), UserName, RoleId, UserIp, CreatedBy);
+            string password = NewPasswordText();
+            return clsGeneral.Fill("INSERT INTO LoginMaster (UserName, Password, ApplicantName, RoleId, UserIp, CreatedBy) VALUES (@p0, @p1, @p2, @p3, @p4, @p5); SELECT UserName, @p6 AS Password FROM LoginMaster WHERE UserName = @p0",
+                MobileNo, clsGeneral.HashPassword(password), UserName, RoleId, UserIp, CreatedBy, password);
+        }
+
+        // A new password for a login, sent to the applicant by SMS.
+        public static string NewPasswordText()
+        {
+            return Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
         public int SaveData(int flag)
         {
-            return clsGeneral.Execute("UPDATE LoginMaster SET Password = @p0 WHERE UserName = @p1", NewPassword, UserName);
+            return clsGeneral.Execute("UPDATE LoginMaster SET Password = @p0 WHERE UserName = @p1", clsGeneral.HashPassword(NewPassword), UserName);
         }
     }
 }
