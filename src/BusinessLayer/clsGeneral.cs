@@ -41,8 +41,12 @@ namespace BusinessLayer
         // Passwords are stored as "salt:hash": a random salt and the PBKDF2 hash of the password with that salt, both Base64.
         internal static string HashPassword(string Password, string Salt = null)
         {
-            byte[] salt = Salt == null ? new byte[16] : Convert.FromBase64String(Salt);
-            if (Salt == null)
+            byte[] salt = new byte[16];
+            if (Salt != null)
+            {
+                salt = Convert.FromBase64String(Salt);
+            }
+            else
             {
                 using (var random = RandomNumberGenerator.Create()) random.GetBytes(salt);
             }
