@@ -88,7 +88,6 @@ namespace ValraVik.Controllers
                 string fileextFree = "";
                 string fileextHorizontal = "";
 
-                clsGeneral obj = new clsGeneral();
 
 
 
@@ -238,7 +237,6 @@ namespace ValraVik.Controllers
             try
             {
                 clsGeneral objBll = new clsGeneral();
-                clsApplicantMaster ObjclsApplicantMaster = new clsApplicantMaster();
 
                 DataSet Retvalue = objBll.GetAlloteeData(MobileNo);
                 string RetJsonValue = JsonConvert.SerializeObject(Retvalue.Tables[0]);
@@ -270,7 +268,6 @@ namespace ValraVik.Controllers
             try
             {
                 clsGeneral objBll = new clsGeneral();
-                clsApplicantMaster ObjclsApplicantMaster = new clsApplicantMaster();
 
                 DataSet Retvalue = objBll.GetRegAmt(Convert.ToInt32(Session["SchemeId"].ToString()), Convert.ToInt32(Session["SchemeCategory"].ToString()), ReservationId);
                 string RetJsonValue = JsonConvert.SerializeObject(Retvalue.Tables[0]);

@@ -29,8 +29,7 @@ namespace ValraVik.Controllers
             try
             {
                 clsGeneral objBLL = new clsGeneral();
-                DataSet ds = new DataSet();
-                ds = objBLL.GetDataForBookingReport(Fromdate, Todate, Convert.ToInt32(Session["SchemeId"].ToString()));
+                DataSet ds = objBLL.GetDataForBookingReport(Fromdate, Todate, Convert.ToInt32(Session["SchemeId"].ToString()));
                 string RetJsonValue = JsonConvert.SerializeObject(ds.Tables[0]);
                 return Json(RetJsonValue, JsonRequestBehavior.AllowGet);
                
@@ -47,8 +46,7 @@ namespace ValraVik.Controllers
             try
             {
                 clsGeneral objBLL = new clsGeneral();
-                DataSet ds = new DataSet();
-                ds = objBLL.GetDataForBookingDoc(ApplicantId, Convert.ToInt32(Session["SchemeId"].ToString()));
+                DataSet ds = objBLL.GetDataForBookingDoc(ApplicantId, Convert.ToInt32(Session["SchemeId"].ToString()));
                 string RetJsonValue = JsonConvert.SerializeObject(ds.Tables[0]);
                 return Json(RetJsonValue, JsonRequestBehavior.AllowGet);
 

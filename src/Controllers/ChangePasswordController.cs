@@ -31,12 +31,9 @@ namespace ValraVik.Controllers
                 ds = new clsGeneral().GetUserDetail(objclsLogin.UserName, objclsLogin.Password);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
-                    string NewPassword = objclsLogin.NewPassword;
                     string RepeatPassword = objclsLogin.RepeatPassword;
                     Session["ConfirmPass"] = RepeatPassword;
                     string username = ds.Tables[0].Rows[0]["UserName"].ToString();
-                    string pass = ds.Tables[0].Rows[0]["Password"].ToString();
-                    string oldpassword = objclsLogin.Password;
                     if (objclsLogin.UserName == username && objclsLogin.NewPassword == RepeatPassword)
                     {
                         DataSet dsMassege = objclsLogin.ValidateMobileForgatePass(objclsLogin.UserName);
@@ -84,13 +81,13 @@ namespace ValraVik.Controllers
         private void sendSMSToMember(string mobile, string message,string templateId)
         {
             HttpWebRequest req =
-                                 (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["PushSmsUrl"] + "pushsms.php?username=YOUR_SMS_USERNAME&api_password=YOUR_SMS_API_PASSWORD&sender=eALVEVIO&to=" + HttpUtility.UrlEncode(mobile) + "&message=" + HttpUtility.UrlEncode(message) + "&priority=11&e_id=YOUR_ENTITY_ID&t_id=" + HttpUtility.UrlEncode(templateId) + "");
+                                 (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["PushSmsUrl"] + "pushsms.php?username=YOUR_SMS_USERNAME&api_password=YOUR_SMS_API_PASSWORD&sender=eALVEVIO&to=" + HttpUtility.UrlEncode(mobile) + "&message=" + HttpUtility.UrlEncode(message) + "&priority=11&e_id=YOUR_ENTITY_ID&t_id=" + HttpUtility.UrlEncode(templateId));
 
                         using (var response = (HttpWebResponse)req.GetResponse())
                         {
                             using (var reader = new StreamReader(response.GetResponseStream()))
                             {
-                                var responseText = reader.ReadToEnd();
+                                reader.ReadToEnd();
                             }
                         }
         }

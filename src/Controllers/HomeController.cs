@@ -50,9 +50,8 @@ namespace ValraVik.Controllers
         {
             try
             {
-                IEnumerable<SelectListItem> states;
                 clsGeneral objclsGeneral = new clsGeneral();
-                return Json(states = objclsGeneral.GetListFromDataTable(objclsGeneral.GetSchemeByDistrict(DistrictId).Tables[0], "SchemeName", "SchemeId"), JsonRequestBehavior.AllowGet);
+                return Json(objclsGeneral.GetListFromDataTable(objclsGeneral.GetSchemeByDistrict(DistrictId).Tables[0], "SchemeName", "SchemeId"), JsonRequestBehavior.AllowGet);
             }
             catch (Exception e)
             {
@@ -63,9 +62,8 @@ namespace ValraVik.Controllers
         {
             try
             {
-                IEnumerable<SelectListItem> states;
                 clsGeneral objclsGeneral = new clsGeneral();
-                return Json(states = objclsGeneral.GetListFromDataTable(objclsGeneral.GetSchemeCategory(SchemeId).Tables[0], "Categoryname", "Categoryid"), JsonRequestBehavior.AllowGet);
+                return Json(objclsGeneral.GetListFromDataTable(objclsGeneral.GetSchemeCategory(SchemeId).Tables[0], "Categoryname", "Categoryid"), JsonRequestBehavior.AllowGet);
             }
             catch (Exception e)
             {
@@ -77,9 +75,8 @@ namespace ValraVik.Controllers
         {
             try
             {
-                IEnumerable<SelectListItem> bhk;
                 clsGeneral objclsGeneral = new clsGeneral();
-                return Json(bhk = objclsGeneral.GetListFromDataTable(objclsGeneral.BhkTypeByEnclave(EnclaveId).Tables[0], "BHKName", "BhkTypeId"), JsonRequestBehavior.AllowGet);
+                return Json(objclsGeneral.GetListFromDataTable(objclsGeneral.BhkTypeByEnclave(EnclaveId).Tables[0], "BHKName", "BhkTypeId"), JsonRequestBehavior.AllowGet);
             }
             catch (Exception e)
             {
@@ -90,9 +87,8 @@ namespace ValraVik.Controllers
         {
             try
             {
-                IEnumerable<SelectListItem> bhk;
                 clsGeneral objclsGeneral = new clsGeneral();
-                return Json(bhk = objclsGeneral.GetListFromDataTable(objclsGeneral.FloorNoByBhkType(BhkTypeID).Tables[0], "FloorNo", "FloorMasterId"), JsonRequestBehavior.AllowGet);
+                return Json(objclsGeneral.GetListFromDataTable(objclsGeneral.FloorNoByBhkType(BhkTypeID).Tables[0], "FloorNo", "FloorMasterId"), JsonRequestBehavior.AllowGet);
             }
             catch (Exception e)
             {

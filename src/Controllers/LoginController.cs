@@ -29,8 +29,6 @@ namespace ValraVik.Controllers
             {
                 if (ModelState.IsValid)
                 {
-                    BusinessLayer.clsGeneral objbllc = new BusinessLayer.clsGeneral();
-
                     clsLogin objclsLogin = new clsLogin();
 
                     objclsLogin.UserIp = objclsLogin.GetIp();
@@ -74,7 +72,7 @@ namespace ValraVik.Controllers
 
             using (var streamReader = new StreamReader(response.GetResponseStream()))
             {
-                var result = streamReader.ReadToEnd();
+                streamReader.ReadToEnd();
             }
         }
         // End SMS code with message
@@ -97,7 +95,6 @@ namespace ValraVik.Controllers
         {
             try
             {
-                BusinessLayer.clsGeneral objbllc = new BusinessLayer.clsGeneral();
                 BusinessLayer.clsGeneral objclsGeneral = new BusinessLayer.clsGeneral();
 
                 if (objclsLogin.UserName == "Admin" && objclsLogin.Password == "ADMIN_PASSWORD")
@@ -239,7 +236,6 @@ namespace ValraVik.Controllers
         {
             try
             {
-                BusinessLayer.clsGeneral objclsmmb = new BusinessLayer.clsGeneral();
                 DataSet ds1 = objclsLogin.ValidateMobileForgatePass(objclsLogin.MobileNo);
 
                 if (ds1 != null && ds1.Tables.Count > 0 && ds1.Tables[0].Rows.Count > 0 && ds1.Tables[0].Columns.Contains("msg"))

@@ -38,10 +38,10 @@ namespace ValraVik.Controllers
             // Throws if the session holds no applicant id, since ToString is called on the raw
             // session value.
             int m = Convert.ToInt32(Session["ApplicnatId"].ToString());
-            DataSet ds = ojbConst.GetData(Convert.ToString(m));
+            ojbConst.GetData(Convert.ToString(m));
             // Called for its side effects: it fills the ViewBag values the view reads; the
             // returned token itself is not used here.
-            string token = getTransactionTokenNew();
+            getTransactionTokenNew();
             return View(ojbConst);
         }
 
@@ -87,7 +87,6 @@ namespace ValraVik.Controllers
                 TransUrl = Constants.TransUrl;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 ServicePointManager.Expect100Continue = true;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 // The mid and orderId in the query string come from the same body that was signed,
                 // so they match the signed values.
                 HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(TransUrl + "theia/api/v1/initiateTransaction" + "?mid=" + apibody.body.mid + "&orderId=" + apibody.body.orderId);
@@ -113,9 +112,7 @@ namespace ValraVik.Controllers
                 string TransToken = JObject.Parse(responseData).SelectToken("body.txnToken").Value<string>();
                 envObj.orderid = apibody.body.orderId;
                 envObj.txnToken = TransToken;
-                txnAmountObject TxnAmount = new txnAmountObject();
-                TxnAmount.value = BookingPlusGst.ToString();
-                envObj.BookingAmount = TxnAmount.value;
+                envObj.BookingAmount = BookingPlusGst.ToString();
                 envObj.midnew = apibody.body.mid;
                 strToken = envObj.txnToken;
                 ViewBag.strToken = envObj.txnToken;

@@ -60,7 +60,6 @@ namespace ValraVik.Controllers
             {
                 string filename = "";
                 string extn = "";
-                clsGeneral objclsGal = new clsGeneral();
                 if (RegistrationDoc != null)
                 {
                     if (RegistrationDoc.FileName != null)
