@@ -46,12 +46,12 @@ namespace ValraVik.Controllers
         }
         private void FillDropDown(clsApplicantMaster objclsApplicantMaster)
         {
-            clsGeneral objAdminProcedure = new clsGeneral();
+            clsGeneral objclsGeneral = new clsGeneral();
 
-            objclsApplicantMaster.StateIdList = objAdminProcedure.GetListFromDataTable(objAdminProcedure.GetState().Tables[0], "StateName", "StateId");
-            objclsApplicantMaster.ReservationIdList = objAdminProcedure.GetListFromDataTable(objAdminProcedure.GetResevation().Tables[0], "Reservationname", "Reservationid");
-            objclsApplicantMaster.HorizontalCategoryIdList = objAdminProcedure.GetListFromDataTable(objAdminProcedure.GetHorzentalcategory().Tables[0], "HCategoryName", "HCategoryId");
-            objclsApplicantMaster.NomineeRelationIdList = objAdminProcedure.GetListFromDataTable(objAdminProcedure.GetRelation().Tables[0], "RelationName", "RelationId");
+            objclsApplicantMaster.StateIdList = objclsGeneral.GetListFromDataTable(objclsGeneral.GetState().Tables[0], "StateName", "StateId");
+            objclsApplicantMaster.ReservationIdList = objclsGeneral.GetListFromDataTable(objclsGeneral.GetResevation().Tables[0], "Reservationname", "Reservationid");
+            objclsApplicantMaster.HorizontalCategoryIdList = objclsGeneral.GetListFromDataTable(objclsGeneral.GetHorzentalcategory().Tables[0], "HCategoryName", "HCategoryId");
+            objclsApplicantMaster.NomineeRelationIdList = objclsGeneral.GetListFromDataTable(objclsGeneral.GetRelation().Tables[0], "RelationName", "RelationId");
 
             IEnumerable<SelectListItem> list = new[] { new SelectListItem { Value = "0", Text = "---Select---" } };
             objclsApplicantMaster.DistrictIdList = list;
@@ -60,10 +60,10 @@ namespace ValraVik.Controllers
         {
             try
             {
-                clsGeneral objAdminProcedure = new clsGeneral();
-                IEnumerable<SelectListItem> TransactionIdList = objAdminProcedure.GetListFromDataTable(objAdminProcedure.GetDistrict(StateId).Tables[0], "DistrictName", "DistrictId");
+                clsGeneral objclsGeneral = new clsGeneral();
+                IEnumerable<SelectListItem> DistrictIdList = objclsGeneral.GetListFromDataTable(objclsGeneral.GetDistrict(StateId).Tables[0], "DistrictName", "DistrictId");
 
-                return Json(TransactionIdList, JsonRequestBehavior.AllowGet);
+                return Json(DistrictIdList, JsonRequestBehavior.AllowGet);
 
             }
             catch (Exception ex)

@@ -34,15 +34,15 @@ namespace ValraVik.Controllers
 
         public ActionResult Payment()
         {
-            Constants ojbConst = new Constants();
+            Constants objConstants = new Constants();
             // Throws if the session holds no applicant id, since ToString is called on the raw
             // session value.
-            int m = Convert.ToInt32(Session["ApplicnatId"].ToString());
-            ojbConst.GetData(Convert.ToString(m));
+            int ApplicantId = Convert.ToInt32(Session["ApplicnatId"].ToString());
+            objConstants.GetData(Convert.ToString(ApplicantId));
             // Called for its side effects: it fills the ViewBag values the view reads; the
             // returned token itself is not used here.
             getTransactionTokenNew();
-            return View(ojbConst);
+            return View(objConstants);
         }
 
         public string getTransactionTokenNew()
