@@ -4,10 +4,6 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace PaytmChecksum
-{
-}
-
 namespace Paytm
 {
     public class Checksum

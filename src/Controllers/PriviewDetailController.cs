@@ -1,6 +1,6 @@
 using BusinessLayer;
 using EntityLayer;
-using PaytmChecksum;
+using Paytm;
 using System;
 using System.Configuration;
 using System.Data;
