@@ -90,7 +90,6 @@ namespace ValraVik.Controllers
 
 
 
-
                 if (PhotoPath != null && PhotoPath.FileName != null)
                 {
                     fileext = System.IO.Path.GetExtension(PhotoPath.FileName).ToUpper();
